@@ -1,3 +1,4 @@
+namespace JavaScript;
 public partial class JavaScriptParser : Antlr.Runtime.Parser {
     public const int T__68 = 68;
     public const int T__69 = 69;

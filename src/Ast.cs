@@ -1,0 +1,40 @@
+namespace JavaScript;
+
+using System.Collections.Generic;
+
+// What the parser's rules return: one record per construct.
+public abstract record Statement;
+public abstract record Expression : Statement;
+public record Program(List<Statement> Statements);
+public record EmptyStatement : Statement;
+public record ContinueStatement : Statement;
+public record BreakStatement : Statement;
+public record BlockStatement(List<Statement> Statements) : Statement;
+public record VariableDeclaration(List<VariableDeclarationStatement> Declarations) : Statement;
+public record VariableDeclarationStatement(string Identifier, Expression Expression) : Statement;
+public record IfStatement(Expression Condition, Statement Then, Statement Else) : Statement;
+public record FunctionDeclarationStatement(string Name, List<string> Parameters, BlockStatement Body) : Statement;
+public record ReturnStatement(Expression Expression) : Statement;
+public record ThrowStatement(Expression Expression) : Statement;
+public record DoWhileStatement(Statement Body, Expression Condition) : Statement;
+public record WhileStatement(Expression Condition, Statement Body) : Statement;
+public record ForStatement(Statement Initialiser, Expression Condition, Expression Increment, Statement Body) : Statement;
+public record ForEachInStatement(bool Each, string Identifier, Expression Expression, Statement Body) : Statement;
+public record SwitchStatement(Expression Expression, List<CaseClause> Clauses) : Statement;
+public record CaseClause(Expression Expression, List<Statement> Statements);
+public record TryStatement(BlockStatement Body, CatchClause Catch, BlockStatement Finally) : Statement;
+public record CatchClause(string Identifier, BlockStatement Body);
+public record AssignmentExpression(Expression Left, string Operator, Expression Right) : Expression;
+public record TernaryExpression(Expression Condition, Expression Then, Expression Else) : Expression;
+public record BinaryExpression(Expression Left, string Operator, Expression Right) : Expression;
+public record UnaryExpression(string Operator, Expression Operand, bool Postfix) : Expression;
+public record ValueExpression(object Value) : Expression;
+public record RegexpExpression(string Pattern, string Options) : Expression;
+public record Identifier(string Name) : Expression;
+public record MethodCall(Expression Target, List<Expression> Arguments) : Expression;
+public record IndexerExpression(Expression Target, Expression Index) : Expression;
+public record MemberExpression(Expression Target, string Name) : Expression;
+public record NewExpression(string Type, List<Expression> Arguments) : Expression;
+public record ArrayDeclaration(List<Expression> Elements) : Expression;
+public record FunctionExpression(List<string> Parameters, BlockStatement Body) : Expression;
+public record JsonExpression(List<KeyValuePair<string, Expression>> Values) : Expression;
