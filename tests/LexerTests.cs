@@ -43,18 +43,29 @@ public class LexerTests
     [Fact]
     public void UnknownCharacterIsReportedAndSkipped()
     {
+        string error = errorOutput(() =>
+        {
+            Assert.Equal(new[] { 7, 66, 7 }, types("a # + b"));
+            types("'a\\q'");
+        });
+        Assert.Contains("line 1:3 no viable alternative at character '#'", error);
+        Assert.Contains("line 1:4 mismatched character 'q'", error);
+    }
+
+    // what the action writes to standard error
+    internal static string errorOutput(System.Action action)
+    {
+        TextWriter standardError = System.Console.Error;
         StringWriter error = new StringWriter();
         System.Console.SetError(error);
         try
         {
-            Assert.Equal(new[] { 7, 66, 7 }, types("a # + b"));
-            types("'a\\q'");
+            action();
         }
         finally
         {
-            System.Console.SetError(new StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
+            System.Console.SetError(standardError);
         }
-        Assert.Contains("line 1:3 no viable alternative at character '#'", error.ToString());
-        Assert.Contains("line 1:4 mismatched character 'q'", error.ToString());
+        return error.ToString();
     }
 }
