@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public class JavaScriptLexer : Antlr.Runtime.Lexer
 {
     private const int EOF = Antlr.Runtime.CharStreamConstants.EndOfFile;
-    private const char BS = '\\';
+    private const char Backslash = '\\';
     // keywords and operators by their text, from the parser's token names ("'if'" is 26)
     private static readonly Dictionary<string, int> literals = new Dictionary<string, int>();
     // after one of these a '/' divides; elsewhere it starts a REGEXP
@@ -78,7 +78,7 @@ public class JavaScriptLexer : Antlr.Runtime.Lexer
             MatchAny();
             while (input.LA(1) != c && input.LA(1) != '\n' && input.LA(1) != EOF)
             {
-                if (input.LA(1) == BS)
+                if (input.LA(1) == Backslash)
                 {
                     MatchAny();
                     escapeSequence();
@@ -94,7 +94,7 @@ public class JavaScriptLexer : Antlr.Runtime.Lexer
             MatchAny();
             while (input.LA(1) != '/' && input.LA(1) != '\n' && input.LA(1) != EOF)
             {
-                if (input.LA(1) == BS)
+                if (input.LA(1) == Backslash)
                     MatchAny();
                 MatchAny();
             }

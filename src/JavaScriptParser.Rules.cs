@@ -593,7 +593,7 @@ public partial class JavaScriptParser
         for (int i = 1; i < text.Length - 1; i++)
         {
             char c = text[i];
-            if (c == BS)
+            if (c == Backslash)
             {
                 c = text[++i];
                 if ("bfnrt".IndexOf(c) >= 0)

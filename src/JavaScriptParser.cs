@@ -79,7 +79,7 @@ public partial class JavaScriptParser : Antlr.Runtime.Parser {
     public const int STRING = 6;
     public const int T__78 = 78;
     public const int T__77 = 77;
-    private const char BS = '\\';
+    private const char Backslash = '\\';
     private const string DFA2_eotS = "!\uFFFF";
     private const string DFA2_eofS = "!\uFFFF";
     private const string DFA2_minS = "";
