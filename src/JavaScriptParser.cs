@@ -100,9 +100,9 @@ public partial class JavaScriptParser : Antlr.Runtime.Parser {
     private const string DFA49_specialS = "";
     public static readonly string[] tokenNames;
     private static System.Globalization.NumberFormatInfo numberFormatInfo;
-    protected JavaScriptParser.DFA2 dfa2;
-    protected JavaScriptParser.DFA44 dfa44;
-    protected JavaScriptParser.DFA49 dfa49;
+    protected DFA2 dfa2;
+    protected DFA44 dfa44;
+    protected DFA49 dfa49;
     private static readonly string[] DFA2_transitionS;
     private static readonly short[] DFA2_eot;
     private static readonly short[] DFA2_eof;
