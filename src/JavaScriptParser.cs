@@ -394,7 +394,7 @@ public partial class JavaScriptParser : Antlr.Runtime.Parser {
     /// </summary>
     /// <param name="input">The token stream to parse.</param>
     public JavaScriptParser(Antlr.Runtime.ITokenStream input)
-		: this(input, new Antlr.Runtime.RecognizerSharedState())
-	{
-	}
+        : this(input, new Antlr.Runtime.RecognizerSharedState())
+    {
+    }
 }
