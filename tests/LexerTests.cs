@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JavaScript;
+using static JavaScript.JavaScriptParser;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,18 +26,18 @@ public class LexerTests
     {
         string script = "var $x = _y1 + 42 * 3.25 - .5; /* c */ s = 'it\\'s' + \"a\\\"b\" + \"\\u0041\"; // line\n"
             + "if (eachItem >>= 1 === 2 !== 3) each in true";
-        Assert.Equal(new[] { 23, 7, 25, 7, 66, 4, 68, 5, 67, 5, 18, 7, 25, 6, 66, 6, 66, 6, 18,
-            26, 27, 7, 51, 4, 59, 4, 61, 4, 28, 35, 36, 80 }, types(script));
-        Assert.Equal(new[] { 15, 16, 17 }, lex(script).Where(t => t.Channel == Antlr.Runtime.TokenChannels.Hidden)
+        Assert.Equal(new[] { 23, ID, 25, ID, 66, INTEGER, 68, FLOAT, 67, FLOAT, 18, ID, 25, STRING, 66, STRING, 66, STRING, 18,
+            26, 27, ID, 51, INTEGER, 59, INTEGER, 61, INTEGER, 28, 35, 36, 80 }, types(script));
+        Assert.Equal(new[] { WS, COMMENT, LINE_COMMENT }, lex(script).Where(t => t.Channel == Antlr.Runtime.TokenChannels.Hidden)
             .Select(t => t.Type).Distinct().OrderBy(t => t));
     }
 
     [Fact]
     public void SlashDividesAfterAValueAndStartsARegexpElsewhere()
     {
-        Assert.Equal(new[] { 7, 69, 7, 69, 7 }, types("a / b / c"));
-        Assert.Equal(new[] { 28, 48, 4, 77, 69, 4 }, types(") /= 2 ] / 2"));
-        Assert.Equal(new[] { 7, 25, 8, 18 }, types("x = /ab+/g;"));
+        Assert.Equal(new[] { ID, 69, ID, 69, ID }, types("a / b / c"));
+        Assert.Equal(new[] { 28, 48, INTEGER, 77, 69, INTEGER }, types(") /= 2 ] / 2"));
+        Assert.Equal(new[] { ID, 25, REGEXP, 18 }, types("x = /ab+/g;"));
         Assert.Equal("/a\\/b/gi", lex("f(/a\\/b/gi)")[2].Text);
     }
 
@@ -45,7 +46,7 @@ public class LexerTests
     {
         string error = errorOutput(() =>
         {
-            Assert.Equal(new[] { 7, 66, 7 }, types("a # + b"));
+            Assert.Equal(new[] { ID, 66, ID }, types("a # + b"));
             types("'a\\q'");
         });
         Assert.Contains("line 1:3 no viable alternative at character '#'", error);
